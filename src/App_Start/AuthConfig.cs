@@ -1,0 +1,10 @@
+namespace SelviLix
+{
+    public static class AuthConfig
+    {
+        public static void RegisterAuth()
+        {
+
+        }
+    }
+}
