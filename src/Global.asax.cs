@@ -14,5 +14,13 @@ namespace SelviLix
             RouteConfig.RegisterRoutes(RouteTable.Routes);
             AuthConfig.RegisterAuth();
         }
+
+        // Mono's SqlException repeats its message on a second line, and Mono's FastCGI server writes the
+        // status description into the response's headers as it is, which nginx refuses: keep it on one line.
+        protected void Application_EndRequest()
+        {
+            if (Response.StatusDescription.Contains("\n"))
+                Response.StatusDescription = Response.StatusDescription.Replace("\n", " ");
+        }
     }
 }
