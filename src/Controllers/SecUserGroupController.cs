@@ -110,8 +110,25 @@ namespace SelviLix.Controllers
         [HttpPost]
         public ActionResult jdPerformDelete(int key)
         {
-            
-            return Json(null, JsonRequestBehavior.AllowGet);
+            try
+            {
+                string sDBConnection = HttpContext.Session["ConnectionString"].ToString();
+                var login = (LoginModel)HttpContext.Session["login"];
+                SqlConnection myConn = new SqlConnection(sDBConnection);
+                myConn.Open();
+
+                SqlCommand sSQL = new SqlCommand("sysRaltaZoUtilities", myConn);
+                sSQL.CommandType = CommandType.StoredProcedure;
+                sSQL.Parameters.AddWithValue("@paramAction", "SecGroupPerformDelete");
+                sSQL.Parameters.AddWithValue("@paramUserID", login.SecUserID);
+                sSQL.Parameters.AddWithValue("@paramSecGroupID", key);
+                sSQL.ExecuteNonQuery();
+                return Json(null, JsonRequestBehavior.AllowGet);
+            }
+            catch (System.Exception ex)
+            {
+                return new HttpStatusCodeResult(HttpStatusCode.BadRequest, string.Format("error in Delete. {0}", ex.Message));
+            }
         }
         public class DataResult
         {
