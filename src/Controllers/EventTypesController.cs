@@ -212,6 +212,12 @@ namespace SelviLix.Controllers
         {
             try
             {
+                String ConnectionString = System.Web.HttpContext.Current.Session["ConnectionString"].ToString();
+
+                Dictionary<String, String> parms = new Dictionary<String, string>();
+                parms.Add("@paramAction", "EventTypesDelete");
+                parms.Add("@paramEventTypeID", key.ToString());
+                DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
                 return Json(null, JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)
