@@ -64,7 +64,7 @@ namespace SelviLix.Controllers
             {
                 string sDBConnection = HttpContext.Session["ConnectionString"].ToString();
                 var login = (LoginModel)HttpContext.Session["login"];
-                SqlConnection myConn = new SqlConnection(sDBConnection);
+                using SqlConnection myConn = new SqlConnection(sDBConnection);
                 myConn.Open();
                 SqlCommand sSQL = new SqlCommand("sysRaltaZoUtilities", myConn);
                 sSQL.CommandType = CommandType.StoredProcedure;
@@ -89,7 +89,7 @@ namespace SelviLix.Controllers
             {
                 string sDBConnection = HttpContext.Session["ConnectionString"].ToString();
                 var login = (LoginModel)HttpContext.Session["login"];
-                SqlConnection myConn = new SqlConnection(sDBConnection);
+                using SqlConnection myConn = new SqlConnection(sDBConnection);
                 myConn.Open();                
                 
                 SqlCommand sSQL = new SqlCommand("sysRaltaZoUtilities", myConn);
@@ -114,7 +114,7 @@ namespace SelviLix.Controllers
             {
                 string sDBConnection = HttpContext.Session["ConnectionString"].ToString();
                 var login = (LoginModel)HttpContext.Session["login"];
-                SqlConnection myConn = new SqlConnection(sDBConnection);
+                using SqlConnection myConn = new SqlConnection(sDBConnection);
                 myConn.Open();
 
                 SqlCommand sSQL = new SqlCommand("sysRaltaZoUtilities", myConn);

@@ -38,7 +38,7 @@ namespace SelviLix.Utilities
                                     // convert string to byte[]
                                     byte[] encryptedConnection = Convert.FromBase64CharArray(connectionString.ToCharArray(), 0, connectionString.Length);
                                     TripleDESCryptoServiceProvider tripleDES = new TripleDESCryptoServiceProvider();
-                                    byte[] key = { 159, 68, 21, 145, 245, 108, 129, 219, 231, 126, 28, 70, 146, 177, 215, 171, 121, 163, 253, 204, 81, 240, 122, 85 };
+                                    byte[] key = Convert.FromBase64String(System.Web.Configuration.WebConfigurationManager.AppSettings["JDConfigKey"]);
                                     byte[] iv = { 65, 110, 68, 26, 69, 178, 200, 219 };
 
                                     byte[] decryptedConnection = Transform(encryptedConnection, tripleDES.CreateDecryptor(key, iv)); // byte
