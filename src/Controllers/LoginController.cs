@@ -29,9 +29,9 @@ namespace SelviLix.Controllers
                 string sDBConnection = JDConfig.GetConnectionString(sJDConfig);
                 DataAccess.VerifyDBConnection(sDBConnection);
                 string sDBConn = HttpContext.Session["ConnectionString"].ToString();
-                SqlConnectionStringBuilder sSQL = new SqlConnectionStringBuilder(sDBConn);
-                HttpContext.Session["ss"] = sSQL.DataSource;
-                HttpContext.Session["db"] = sSQL.InitialCatalog;
+                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(sDBConn);
+                HttpContext.Session["ss"] = builder.DataSource;
+                HttpContext.Session["db"] = builder.InitialCatalog;
                 return View();
             }
         }
@@ -42,11 +42,11 @@ namespace SelviLix.Controllers
             try
             {
                 var sConnection = HttpContext.Session["ConnectionString"].ToString();
-                var lLoginActivities = MyMembership.ValidateUser(sConnection, SecUserLogin, sPassword);
-                if (lLoginActivities != null)
+                var login = MyMembership.ValidateUser(sConnection, SecUserLogin, sPassword);
+                if (login != null)
                 {
                     FormsAuthentication.SetAuthCookie(SecUserLogin, false);
-                    HttpContext.Session["login"] = lLoginActivities;
+                    HttpContext.Session["login"] = login;
                     return RedirectToAction("Index", "Tools");
 
                 }

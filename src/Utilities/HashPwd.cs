@@ -12,9 +12,9 @@ namespace SelviLix.Utilities
         {
             byte[] arrayPwd;
             UnicodeEncoding encoding = new UnicodeEncoding();
-            byte[] strPwd = encoding.GetBytes(pwd);
-            SHA1CryptoServiceProvider SHAsha = new SHA1CryptoServiceProvider();
-            arrayPwd = SHAsha.ComputeHash(strPwd);
+            byte[] bytePwd = encoding.GetBytes(pwd);
+            SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
+            arrayPwd = sha1.ComputeHash(bytePwd);
             String hPwd = Convert.ToBase64String(arrayPwd); // hashed password value
             return hPwd;
         }
