@@ -25,7 +25,6 @@ namespace SelviLix.Controllers
         }
         public ActionResult DataSource(DataManager dm)
         {
-            DataTable dt = new DataTable();
             String ConnectionString = System.Web.HttpContext.Current.Session["ConnectionString"].ToString();
 
             List<EventTypesModel> _data = new List<EventTypesModel>();
@@ -33,7 +32,7 @@ namespace SelviLix.Controllers
             Dictionary<String, String> parms = new Dictionary<String, string>();
             parms.Add("@paramAction", "SelectEventTypes");
 
-            dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
+            DataTable dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
             EventTypesModel eventTypes = new EventTypesModel();
             foreach (DataRow dr in dt.Rows)
             {
@@ -52,7 +51,6 @@ namespace SelviLix.Controllers
                 eventTypes.ShowCourtRoom = ((string)dr["ShowCourtRoom"] == "Y") ? true : false;
                 eventTypes.ShowEndDate = ((string)dr["ShowEndDate"] == "Y") ? true : false;
                 eventTypes.ShowAmount = ((string)dr["ShowAmount"] == "Y") ? true : false;
-                eventTypes.DefaultTime = (string)dr["DefaultTime"];
                 eventTypes.MDECCode = (string)dr["MDECCode"];
                 eventTypes.InsertedDate = dr["InsertedDate"].ToString();
                 eventTypes.LookupFlagTab2 = ((string)dr["LookupFlagTab2"] == "Y") ? true : false;
@@ -101,8 +99,7 @@ namespace SelviLix.Controllers
 
                 EventTypesModel eventTypes = new EventTypesModel();
                 List<EventTypesModel> _data = new List<EventTypesModel>();
-                DataTable dt = new DataTable();
-                dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
+                DataTable dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
                 foreach (DataRow dr in dt.Rows)
                 {
                     eventTypes = new EventTypesModel();
@@ -120,17 +117,14 @@ namespace SelviLix.Controllers
                     eventTypes.ShowCourtRoom = ((string)dr["ShowCourtRoom"] == "Y") ? true : false;
                     eventTypes.ShowEndDate = ((string)dr["ShowEndDate"] == "Y") ? true : false;
                     eventTypes.ShowAmount = ((string)dr["ShowAmount"] == "Y") ? true : false;
-                    eventTypes.DefaultTime = (string)dr["DefaultTime"];
                     eventTypes.MDECCode = (string)dr["MDECCode"];
                     eventTypes.LookupFlagTab2 = ((string)dr["LookupFlagTab2"] == "Y") ? true : false;
                     eventTypes.LookupFlagTab3 = ((string)dr["LookupFlagTab3"] == "Y") ? true : false;
                     _data.Add(eventTypes);
                 }
                 DataResult result = new DataResult();
-                DataOperations operation = new DataOperations();
                 result.count = _data.Count();
-                IEnumerable DataSource = _data;
-                result.result = (IEnumerable<EventTypesModel>)DataSource;
+                result.result = _data;
                 return Json(result, JsonRequestBehavior.AllowGet);
 
             }
@@ -169,8 +163,7 @@ namespace SelviLix.Controllers
 
                 EventTypesModel eventTypes = new EventTypesModel();
                 List<EventTypesModel> _data = new List<EventTypesModel>();
-                DataTable dt = new DataTable();
-                dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
+                DataTable dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
                 foreach (DataRow dr in dt.Rows)
                 {
                     eventTypes = new EventTypesModel();
@@ -188,7 +181,6 @@ namespace SelviLix.Controllers
                     eventTypes.ShowCourtRoom = ((string)dr["ShowCourtRoom"] == "Y") ? true : false;
                     eventTypes.ShowEndDate = ((string)dr["ShowEndDate"] == "Y") ? true : false;
                     eventTypes.ShowAmount = ((string)dr["ShowAmount"] == "Y") ? true : false;
-                    eventTypes.DefaultTime = (string)dr["DefaultTime"];
                     eventTypes.MDECCode = (string)dr["MDECCode"];
                     eventTypes.LookupFlagTab2 = ((string)dr["LookupFlagTab2"] == "Y") ? true : false;
                     eventTypes.LookupFlagTab3 = ((string)dr["LookupFlagTab3"] == "Y") ? true : false;
@@ -196,10 +188,8 @@ namespace SelviLix.Controllers
 
                 }
                 DataResult result = new DataResult();
-                DataOperations operation = new DataOperations();
                 result.count = _data.Count();
-                IEnumerable DataSource = _data;
-                result.result = (IEnumerable<EventTypesModel>)DataSource;
+                result.result = _data;
                 return Json(result, JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)

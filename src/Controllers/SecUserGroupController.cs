@@ -30,7 +30,6 @@ namespace SelviLix.Controllers
         {
             string sDBConnection = HttpContext.Session["ConnectionString"].ToString();
             var login = (LoginModel)HttpContext.Session["login"];
-            DataOperations data = new DataOperations();
             DataResult result = new DataResult();
             result.result = GetSecGroupData(sDBConnection, login.SecUserID);
             result.count = result.result.Count();
