@@ -25,8 +25,7 @@ namespace SelviLix.Controllers
             {
                 
                 ViewBag.UID = "";
-                string sJDConfig = config;
-                string sDBConnection = JDConfig.GetConnectionString(sJDConfig);
+                string sDBConnection = JDConfig.GetConnectionString(config);
                 DataAccess.VerifyDBConnection(sDBConnection);
                 string sDBConn = HttpContext.Session["ConnectionString"].ToString();
                 SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(sDBConn);

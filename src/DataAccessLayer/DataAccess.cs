@@ -45,9 +45,6 @@ namespace SelviLix.DataAccessLayer
             try
             {
                 SqlConnection connection = new SqlConnection(ConnectionString);
-                SqlCommand command = new SqlCommand(string.Empty, connection);
-
-                command.Connection = connection; // set the command connection
 
                 // open the connection, if the connection is valid will no exceptions thrown
                 connection.Open();

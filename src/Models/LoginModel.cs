@@ -32,15 +32,7 @@ namespace SelviLix.Models
     {
         public static LoginModel ValidateUser(string ConnectionString,string SecUserLogin, string SecUserPWD)
         {
-            LoginModel lgm = new LoginModel();
-
-            lgm = DataAccessLayer.DataAccess.SecUserLogin(ConnectionString, SecUserLogin, SecUserPWD);
-
-            if (lgm == null)
-                return null;
-
-               return lgm;
-
+            return DataAccessLayer.DataAccess.SecUserLogin(ConnectionString, SecUserLogin, SecUserPWD);
         }
 
     }
