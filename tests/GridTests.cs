@@ -1,4 +1,4 @@
-// The grids' jobs, signed in, posting JSON as the Essential JS 1 grid's URL adaptor does.
+// The grids, signed in, posting JSON as the Essential JS 1 grid's URL adaptor does.
 using System.Net;
 using System.Text;
 using System.Text.Json;

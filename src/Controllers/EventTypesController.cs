@@ -33,7 +33,7 @@ namespace SelviLix.Controllers
             parms.Add("@paramAction", "SelectEventTypes");
 
             DataTable dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
-            EventTypesModel eventTypes = new EventTypesModel();
+            EventTypesModel eventTypes;
             foreach (DataRow dr in dt.Rows)
             {
                 eventTypes = new EventTypesModel();
@@ -97,7 +97,7 @@ namespace SelviLix.Controllers
                 parms.Add("@paramLookupFlagTab2", (value.LookupFlagTab2 == true) ? "Y" : "N");
                 parms.Add("@paramLookupFlagTab3", (value.LookupFlagTab3 == true) ? "Y" : "N");
 
-                EventTypesModel eventTypes = new EventTypesModel();
+                EventTypesModel eventTypes;
                 List<EventTypesModel> _data = new List<EventTypesModel>();
                 DataTable dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
                 foreach (DataRow dr in dt.Rows)
@@ -161,7 +161,7 @@ namespace SelviLix.Controllers
                 parms.Add("@paramLookupFlagTab2", (value.LookupFlagTab2 == true) ? "Y" : "N");
                 parms.Add("@paramLookupFlagTab3", (value.LookupFlagTab3 == true) ? "Y" : "N");
 
-                EventTypesModel eventTypes = new EventTypesModel();
+                EventTypesModel eventTypes;
                 List<EventTypesModel> _data = new List<EventTypesModel>();
                 DataTable dt = DataAccessLayer.DataAccess.CallSP(ConnectionString, "sysRaltaZoRefDataUtilities", parms);
                 foreach (DataRow dr in dt.Rows)

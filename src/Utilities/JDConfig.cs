@@ -45,7 +45,7 @@ namespace SelviLix.Utilities
                                     UTF8Encoding ut = new UTF8Encoding();
                                     connectionString = ut.GetString(decryptedConnection);
                                     // write connectionString to Session
-                                    HttpContext.Current.Session["connectionString"] = connectionString;
+                                    HttpContext.Current.Session["ConnectionString"] = connectionString;
                                     return connectionString;
                                 }
                             }
