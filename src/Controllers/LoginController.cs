@@ -27,8 +27,7 @@ namespace SelviLix.Controllers
                 ViewBag.UID = "";
                 string sDBConnection = JDConfig.GetConnectionString(config);
                 DataAccess.VerifyDBConnection(sDBConnection);
-                string sDBConn = HttpContext.Session["ConnectionString"].ToString();
-                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(sDBConn);
+                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(sDBConnection);
                 HttpContext.Session["ss"] = builder.DataSource;
                 HttpContext.Session["db"] = builder.InitialCatalog;
                 return View();

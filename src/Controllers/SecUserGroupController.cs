@@ -6,7 +6,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using SelviLix.Models;
-using Syncfusion.JavaScript.DataSources;
 using Syncfusion.JavaScript;
 using System.Net;
 
